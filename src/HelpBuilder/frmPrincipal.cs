@@ -592,35 +592,44 @@ namespace HelpBuilder
         /// </summary>
         private void BuscarCompiler()
         {
-            btnConvertir.Enabled = false;
-            frmBusqueda frm = new frmBusqueda();
-            frm.TopMost = true;
-            frm.Show();
-            frm.Top = this.Top + (this.Height / 2) - (frm.Height / 2);
-            frm.Left = this.Left + (this.Width / 2) - (frm.Width / 2);
+            frmBusqueda frm = null;
+            // Mono solo atiende las ventanas desde el hilo del formulario principal: lo que toca
+            // ventanas se ejecuta en él con Invoke y solo la búsqueda en disco queda en este hilo.
+            this.Invoke((MethodInvoker)delegate
+            {
+                btnConvertir.Enabled = false;
+                frm = new frmBusqueda();
+                frm.TopMost = true;
+                frm.Show();
+                frm.Top = this.Top + (this.Height / 2) - (frm.Height / 2);
+                frm.Left = this.Left + (this.Width / 2) - (frm.Width / 2);
 
-            Application.DoEvents();
+                Application.DoEvents();
+            });
             chmCompilerPath = util.Find("hhw.exe");
 
-            btnConvertir.Enabled = true;
-            frm.Dispose();
+            this.Invoke((MethodInvoker)delegate
+            {
+                btnConvertir.Enabled = true;
+                frm.Dispose();
 
-            // An empty result turns off the CHM mode for this session and forces the
-            // merged-document mode instead.
-            if (chmCompilerPath == "")
-            {
-                MessageBox.Show("No se ha encontrado el compilador de Html Help WorkShop\nEsta característica será deshabilitada de la aplicación");
-                rbDoc2Chm.Enabled = false;
-                rbDoc2Doc.Checked = true;
-            }
-            else
-            {
-                // The file is opened for appending, and only its first line is read back at
-                // startup, so the first path saved is the one reused.
-                StreamWriter sw = new StreamWriter(Application.StartupPath + "\\config.ini", true);
-                sw.WriteLine(chmCompilerPath);
-                sw.Close();
-            }
+                // An empty result turns off the CHM mode for this session and forces the
+                // merged-document mode instead.
+                if (chmCompilerPath == "")
+                {
+                    MessageBox.Show("No se ha encontrado el compilador de Html Help WorkShop\nEsta característica será deshabilitada de la aplicación");
+                    rbDoc2Chm.Enabled = false;
+                    rbDoc2Doc.Checked = true;
+                }
+                else
+                {
+                    // The file is opened for appending, and only its first line is read back at
+                    // startup, so the first path saved is the one reused.
+                    StreamWriter sw = new StreamWriter(Application.StartupPath + "\\config.ini", true);
+                    sw.WriteLine(chmCompilerPath);
+                    sw.Close();
+                }
+            });
         }
 
         private void miAcercaDe_Click(object sender, System.EventArgs e)
