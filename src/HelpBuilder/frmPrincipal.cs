@@ -423,7 +423,7 @@ namespace HelpBuilder
             Html2CHM html = new Html2CHM();
             html.Compiled += new EventHandler(CHM_Compiled);
             // Obtener el nombre de la subcarpeta que estará en el archivo .chm
-            string[] dirArray = pathInput.Split('\\');
+            string[] dirArray = pathInput.Split('\\', '/');
             // The project name with spaces removed is passed as the file name the compiler
             // produces; CHM_Compiled expects that exact name.
             html.Compile(pathOutput, pathTemp, txtProyecto.Text,
@@ -501,6 +501,12 @@ namespace HelpBuilder
         /// </summary>
         private void CHM_Compiled(object sender, System.EventArgs e)
         {
+            // Exited llega en otro hilo y Mono solo atiende las ventanas desde el hilo del formulario.
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new EventHandler(CHM_Compiled), sender, e);
+                return;
+            }
             // Mover el archivo .chm a su lugar de destino
             string origen = pathTemp + "\\" + txtProyecto.Text.Replace(" ", "") + ".chm";
             // If the compiled file is missing, nothing is restored or reported here, so the
