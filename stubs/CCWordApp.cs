@@ -50,8 +50,8 @@ namespace WordApplication
         public void SaveAsHtml(string fileName)
         {
             fileName = Local(fileName);
-            string work = ToHtml(document[0], "0");
-            string html = Path.Combine(work, Path.GetFileNameWithoutExtension(document[0]) + ".html");
+            string html = ToHtml(document[0], "0");
+            string work = Path.GetDirectoryName(html);
             string folder = Path.GetFileNameWithoutExtension(fileName) + "_archivos";
             string folderPath = Path.Combine(Path.GetDirectoryName(fileName), folder);
             Directory.CreateDirectory(folderPath);
@@ -86,7 +86,7 @@ namespace WordApplication
             StringBuilder body = new StringBuilder();
             for (int i = 0; i < document.Count; i++)
             {
-                string text = File.ReadAllText(Path.Combine(ToHtml(document[i], i.ToString()), Path.GetFileNameWithoutExtension(document[i]) + ".html"));
+                string text = File.ReadAllText(ToHtml(document[i], i.ToString()));
                 Match m = Regex.Match(text, "<body[^>]*>(.*)</body>", RegexOptions.Singleline | RegexOptions.IgnoreCase);
                 body.Append(m.Groups[1].Value);
             }
@@ -98,7 +98,7 @@ namespace WordApplication
             File.Move(Path.ChangeExtension(merged, ".doc"), fileName);
         }
 
-        // Converts one document to HTML in a work folder of its own and returns that folder.
+        // Converts one document to HTML in a work folder of its own and returns the page's path.
         private string ToHtml(string fileName, string name)
         {
             string work = Path.Combine(profile, name);
@@ -106,7 +106,7 @@ namespace WordApplication
                 Directory.Delete(work, true);
             Directory.CreateDirectory(work);
             Soffice("--convert-to html --outdir \"" + work + "\" \"" + fileName + "\"");
-            return work;
+            return Path.Combine(work, Path.GetFileNameWithoutExtension(fileName) + ".html");
         }
 
         // Word takes Windows paths, whose separator is the backslash.
