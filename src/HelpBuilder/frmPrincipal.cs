@@ -600,8 +600,9 @@ namespace HelpBuilder
         {
             frmBusqueda frm = null;
             // Mono solo atiende las ventanas desde el hilo del formulario principal: lo que toca
-            // ventanas se ejecuta en él con Invoke y solo la búsqueda en disco queda en este hilo.
-            this.Invoke((MethodInvoker)delegate
+            // ventanas se ejecuta en él con BeginInvoke (Invoke, llamado mientras dura Load, se
+            // ejecuta en este hilo) y solo la búsqueda en disco queda en este hilo.
+            this.BeginInvoke((MethodInvoker)delegate
             {
                 btnConvertir.Enabled = false;
                 frm = new frmBusqueda();
@@ -614,7 +615,7 @@ namespace HelpBuilder
             });
             chmCompilerPath = util.Find("hhw.exe");
 
-            this.Invoke((MethodInvoker)delegate
+            this.BeginInvoke((MethodInvoker)delegate
             {
                 btnConvertir.Enabled = true;
                 frm.Dispose();

@@ -19,16 +19,20 @@ namespace HelpBuilder.Tests
             string folder = AppDomain.CurrentDomain.BaseDirectory;
             string config = Path.Combine(folder, "config.ini");
             File.Delete(config);
+            bool searching = false, stays = true;
             using (Process program = Process.Start("mono", "\"" + Path.Combine(folder, "HelpBuilder.exe") + "\""))
             {
                 for (int i = 0; i < 600 && !File.Exists(config); i++)
-                    Thread.Sleep(100);
-                Thread.Sleep(500);
+                    searching |= OnScreen("Buscando");
+                for (int i = 0; i < 20 && stays; i++)
+                    stays = OnScreen("Buscando");
                 if (!program.HasExited)
                     program.Kill();
             }
             string[] lines = File.ReadAllLines(config);
             File.Delete(config);
+            Assert.True(searching);
+            Assert.False(stays);
             Assert.Single(lines);
             Assert.True(File.Exists(Path.Combine(lines[0], "hhw.exe")), lines[0]);
         }
@@ -120,6 +124,18 @@ namespace HelpBuilder.Tests
             Assert.False(Find<CheckBox>(frm, "chkTemporal").Enabled);
             Find<RadioButton>(frm, "rbDoc2Chm").Checked = true;
             Assert.True(Find<CheckBox>(frm, "chkTemporal").Enabled);
+        }
+
+        // Whether a window with the name is mapped on the X display; takes about 100 ms.
+        private static bool OnScreen(string name)
+        {
+            using (Process xdotool = Process.Start(new ProcessStartInfo("xdotool", "search --onlyvisible --name " + name) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                xdotool.StandardOutput.ReadToEnd();
+                xdotool.WaitForExit();
+                Thread.Sleep(100);
+                return xdotool.ExitCode == 0;
+            }
         }
 
         // Chooses a folder in btnOrigen's dialog, as a user does.
