@@ -37,11 +37,17 @@ namespace HelpBuilder
 
         public void Merge()
         {
-            doc.NewDocument();              // documento resultante
-            Recursion(inputPath);           // inserta cada .doc
-            doc.SaveAs(outputFile);         // guarda en formato Word 97
-            doc.Close();
-            doc.Quit();
+            try
+            {
+                doc.NewDocument();              // documento resultante
+                Recursion(inputPath);           // inserta cada .doc
+                doc.SaveAs(outputFile);         // guarda en formato Word 97
+                doc.Close();
+            }
+            finally
+            {
+                doc.Quit();                     // también si un documento falla
+            }
         }
 
         /// <summary>

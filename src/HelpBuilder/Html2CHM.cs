@@ -247,7 +247,10 @@ namespace HelpBuilder
                 {
                     string linea = file.ReadLine();
                     if( linea == null )
+                    {
+                        file.Close();
                         return ;
+                    }
                     string filePath = "";
                     while (true)
                     {
@@ -269,8 +272,11 @@ namespace HelpBuilder
                                     if (path != "" && path[0] == '\\')
                                         path = path.Substring(1, path.Length-1); 
 
-                                    // obtener el archivo con su numeracion
-                                    fileName = SetNumeracion(fileName, true);
+                                    // obtener el archivo con su numeracion: a document without a
+                                    // number got its own when it was converted, so its page is
+                                    // looked up in its folder.
+                                    string[] pagina = Directory.GetFiles(tempPath + "\\" + path, "*" + frmPrincipal.separator + Path.GetFileNameWithoutExtension(fileName) + ".htm");
+                                    fileName = pagina.Length > 0 ? Path.GetFileName(pagina[0]) : SetNumeracion(fileName, true);
                                     // obtener archivo HTML del documento
                                     filePath = tempPath + "\\" + path + Path.GetFileNameWithoutExtension(fileName) + ".htm";
 
@@ -325,7 +331,13 @@ namespace HelpBuilder
                 }
                 catch 
                 {
+                    // The error reaches the user and no help is compiled with a partial index; the
+                    // project's files are closed so the temporary folder can be deleted.
                     file.Close();
+                    fileHHK.Close();
+                    fileHHC.Close();
+                    fileHHP.Close();
+                    throw;
                 }
             }
         }

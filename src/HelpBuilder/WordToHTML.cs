@@ -38,10 +38,16 @@ namespace HelpBuilder
         public void Convert(string InputPath, string OutputPath)
         {
             rootPath = InputPath;
-            Recursion(InputPath, OutputPath);   // transforma .doc --> .htm
-            // Word is quit only after the whole tree, so one instance serves every document and is
-            // not usable after Convert.
-            doc.Quit();
+            try
+            {
+                Recursion(InputPath, OutputPath);   // transforma .doc --> .htm
+            }
+            finally
+            {
+                // Word is quit only after the whole tree, or after the document that failed, so one
+                // instance serves every document and is not usable after Convert.
+                doc.Quit();
+            }
         }
 
 
@@ -185,18 +191,31 @@ namespace HelpBuilder
 
                         // cambiar links de acuerdo a la tabla de contenidos
                         afterLink = Path.GetFileName(afterLink);
-                        // temporal takes the number the next unnumbered document in the current
-                        // folder would get, without using it up.
-                        afterLink = SetNumeracion(afterLink, true);
 
                         // direccion absoluta
                         string unlink = Path.GetFileName(beforeLink);
                         string d = beforeLink.Replace(unlink, "");
-                        // GetFullPath resolves a relative link against the process's current
-                        // directory.
-                        string dir = Path.GetFullPath(d);
-                        dir += unlink;
+                        // A relative link is resolved against the folder of the document that
+                        // holds it.
+                        string dir = Path.GetFullPath(Path.Combine(actualPath, d + unlink));
                         dir = dir.Replace("%20", " ");
+
+                        // The target gets the number Recursion gives it in its own folder: the
+                        // folder's file count, plus one for each unnumbered document before it.
+                        int numeracionActual = numeracion;
+                        DirectoryInfo carpeta = new DirectoryInfo(Path.GetDirectoryName(dir));
+                        FileInfo[] destino = carpeta.Exists ? carpeta.GetFiles() : new FileInfo[0];
+                        numeracion = destino.Length;
+                        foreach (FileInfo file in destino)
+                        {
+                            if (String.Compare(file.Name, Path.GetFileName(dir), true) == 0)
+                                break;
+                            if (file.Extension.ToLower() == ".doc")
+                                SetNumeracion(file.Name, false);
+                        }
+                        // temporal takes that number without using it up.
+                        afterLink = SetNumeracion(afterLink, true);
+                        numeracion = numeracionActual;
 
                         // direccion relativa destino (hacia la carpeta otro directorio)
                         string path = SetRelativePath(actualPath, dir);

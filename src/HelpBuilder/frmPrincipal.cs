@@ -509,8 +509,7 @@ namespace HelpBuilder
             }
             // Mover el archivo .chm a su lugar de destino
             string origen = pathTemp + "\\" + txtProyecto.Text.Replace(" ", "") + ".chm";
-            // If the compiled file is missing, nothing is restored or reported here, so the
-            // Convert button stays disabled.
+            // If the compiled file is missing, the form is restored and the failure reported.
             if (File.Exists(origen))
             {
                 // The compiler writes its output into the temporary folder under the project name
@@ -519,6 +518,11 @@ namespace HelpBuilder
                 File.Move(pathTemp + "\\" + txtProyecto.Text.Replace(" ", "") + ".chm", pathOutput + "\\" + txtProyecto.Text + ".chm");
                 RestoreApp();
                 MessageBox.Show("Conversión realizada!");
+            }
+            else
+            {
+                RestoreApp();
+                MessageBox.Show("Operación no realizada!.\nEl compilador no generó " + origen);
             }
         }
         #endregion
@@ -561,12 +565,17 @@ namespace HelpBuilder
 
             // Buscar el compilador de archivos de ayuda
             RegistryKey key = Registry.ClassesRoot.OpenSubKey(@"Applications\hhw.exe\shell\open\command", false);
+            // Sin valor por defecto la clave no sirve y se sigue como si no existiera.
+            string comando = key == null ? "" : Convert.ToString(key.GetValue(""));
             if (key != null)
+                key.Close();
+            if (comando != "")
             {
-                // The default value of the open command is expected to hold a quoted path, so
-                // element 1 of the split on '"' is the executable path; a value with no quotes
-                // makes the index throw.
-                chmCompilerPath = key.GetValue("").ToString().Split('"')[1];
+                // The default value of the open command holds the executable path: element 1 of
+                // the split on '"' when it is quoted, else the start of the value, whose folder is
+                // the same.
+                string[] partes = comando.Split('"');
+                chmCompilerPath = partes.Length > 1 ? partes[1] : partes[0];
                 // Only the folder is kept; the compiler location is stored as a directory, not as
                 // the executable path.
                 chmCompilerPath = Path.GetDirectoryName(chmCompilerPath);

@@ -80,18 +80,31 @@ namespace HelpBuilder.Tests
         {
             Assert.Contains("href=\"Manual/000003,Detalle.htm\"", conversion.Read("000012,Uso.htm"));
             Assert.Contains("href=\"../000012,Uso.htm\"", conversion.Read("Manual/000003,Detalle.htm"));
+            // Intro.doc is unnumbered and lies in another folder: its page is numbered there.
+            Assert.Contains("href=\"../000004,Intro.htm\"", conversion.Read("Manual/000003,Detalle.htm"));
         }
 
         [Fact]
         public void Every_keyword_of_the_index_file_is_an_hhk_entry_pointing_at_its_documents_page()
         {
             string hhk = conversion.Read("Ayudadeprueba.hhk");
-            Assert.Equal(3, Regex.Matches(hhk, "<ul>").Count);
-            foreach (string entry in new[] { "Manejo|\\000012,Uso.htm", "Opciones|\\000012,Uso.htm", "Detalles|\\Manual\\000003,Detalle.htm" })
+            Assert.Equal(4, Regex.Matches(hhk, "<ul>").Count);
+            foreach (string entry in new[] { "Manejo|\\000012,Uso.htm", "Opciones|\\000012,Uso.htm", "Detalles|\\Manual\\000003,Detalle.htm", "Inicio|\\000004,Intro.htm" })
             {
                 string[] parts = entry.Split('|');
                 Assert.Matches("value=\"" + parts[0] + "\">\\s*<param name=\"Local\" value=\"" + Regex.Escape(conversion.Temp) + Regex.Escape(parts[1]) + "\">", hhk);
             }
+        }
+
+        [Fact]
+        public void An_index_file_that_cannot_be_read_stops_the_compilation_with_its_error()
+        {
+            string temp = Carpetas.Copia("Ayuda");
+            frmPrincipal.chmCompilerPath = Carpetas.Stubs("HTMLHelpWorkshop");
+            frmPrincipal.indexFile = "indice.txt";
+            File.WriteAllText(Path.Combine(temp, "indice.txt"), "[documento]\nManual/\n[indices]\nCarpeta\n");
+
+            Assert.ThrowsAny<ArgumentException>(() => new Html2CHM().Compile(temp, temp, "Ayuda", "Ayuda", "Ayuda"));
         }
 
         [Fact]

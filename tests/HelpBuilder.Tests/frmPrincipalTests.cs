@@ -117,6 +117,20 @@ namespace HelpBuilder.Tests
         }
 
         [Fact]
+        public void A_compilation_that_leaves_no_chm_is_reported_and_frees_the_form()
+        {
+            frmPrincipal frm = new frmPrincipal();
+            Find<TextBox>(frm, "txtProyecto").Text = "Mi Ayuda";
+            Set(frm, "pathTemp", Carpetas.Copia("Ayuda"));
+            Set(frm, "procesando", true);
+            Find<Button>(frm, "btnConvertir").Enabled = false;
+
+            MethodInfo compiled = typeof(frmPrincipal).GetMethod("CHM_Compiled", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.Single(Ventanas.Run(delegate { compiled.Invoke(frm, new object[] { null, null }); }, Close));
+            Assert.True(Find<Button>(frm, "btnConvertir").Enabled);
+        }
+
+        [Fact]
         public void Docs2Doc_disables_Borrar_archivo_temporal_and_Doc2Chm_enables_it_again()
         {
             frmPrincipal frm = new frmPrincipal();

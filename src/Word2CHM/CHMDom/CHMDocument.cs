@@ -198,10 +198,9 @@ namespace Word2CHM.CHMDom {
         /// 获取原始路径针对此对象的相对路径
         /// </summary>
         public string GetRelPath(string strPath) {
-            // Returns the path unchanged when no file name is set or when it is not under the work
-            // directory. The prefix test ignores case, so "C:\Help" and "c:\help\a.htm" give
-            // "a.htm".
-            if (!HasContent(strFileName)) return strPath;
+            // Returns the path unchanged when no work directory is set or when it is not under
+            // it. The prefix test ignores case, so "C:\Help" and "c:\help\a.htm" give "a.htm".
+            if (!HasContent(strWorkDirectory)) return strPath;
 
             string baseDir = strWorkDirectory;
 
@@ -670,7 +669,8 @@ namespace Word2CHM.CHMDom {
                 strTitle = Path.GetFileNameWithoutExtension(fileName);
             }
             
-            pos1 = filetext.IndexOf(">", pos1);
+            // The body starts after the ">" of its tag, which ends the head.
+            pos1 = filetext.IndexOf(">", header.Length);
             string content = filetext.Substring(pos1 + 1);
 
 
