@@ -566,9 +566,12 @@ namespace HelpBuilder
             // Buscar el compilador de archivos de ayuda
             RegistryKey key = Registry.ClassesRoot.OpenSubKey(@"Applications\hhw.exe\shell\open\command", false);
             // Sin valor por defecto la clave no sirve y se sigue como si no existiera.
-            string comando = key == null ? "" : Convert.ToString(key.GetValue(""));
+            string comando = "";
             if (key != null)
+            {
+                comando = Convert.ToString(key.GetValue(""));
                 key.Close();
+            }
             if (comando != "")
             {
                 // The default value of the open command holds the executable path: element 1 of
