@@ -39,7 +39,6 @@ namespace HelpBuilder
         public void Compile(string outputPath, string tempPath, string title, string root, string ProjectName)
         {
             tempDir = tempPath;
-            DirectoryInfo drt = new DirectoryInfo(tempPath);
 
             // All three files are written as Windows-1252 and overwrite any earlier run's files,
             // so accented text such as the Language line is stored as single bytes.
@@ -192,10 +191,7 @@ namespace HelpBuilder
                         // The first .htm met in walk order becomes the start page. With tempDir
                         // "C:\t" and folder "C:\t\A", the result is ".\A\" plus the file name.
                         if (DefaultTopic == "")
-                        {
-                            string aux = "." + tempPath.Replace(tempDir, "") + "\\";
-                            DefaultTopic = aux + file.Name;
-                        }
+                            DefaultTopic = "." + tempPath.Replace(tempDir, "") + "\\" + file.Name;
                     }
                 }
 

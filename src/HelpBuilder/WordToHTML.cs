@@ -58,7 +58,6 @@ namespace HelpBuilder
         private void Recursion(string InputPath, string OutputPath)
         {
             DirectoryInfo directory = new DirectoryInfo(InputPath);
-            new DirectoryInfo(OutputPath);
             Directory.CreateDirectory(OutputPath);
 
             // Recorrer los archivos del directorio
@@ -273,9 +272,8 @@ namespace HelpBuilder
 
             // tengo que remontarme a la ruta origen
             string[] ao = origenPath.Split('/');
-            int num = ao.Length;
 
-            for (int i = 0; i < num - 1; i++)
+            for (int i = 0; i < ao.Length - 1; i++)
                 relativePath += "../";
 
             // agrega la ruta en la que se encuentra el archivo

@@ -515,7 +515,7 @@ namespace HelpBuilder
                 // The compiler writes its output into the temporary folder under the project name
                 // with spaces removed; the file is moved to the output folder under the name as
                 // typed, e.g. "My Help" is built as "MyHelp.chm" and lands as "My Help.chm".
-                File.Move(pathTemp + "\\" + txtProyecto.Text.Replace(" ", "") + ".chm", pathOutput + "\\" + txtProyecto.Text + ".chm");
+                File.Move(origen, pathOutput + "\\" + txtProyecto.Text + ".chm");
                 RestoreApp();
                 MessageBox.Show("Conversión realizada!");
             }
