@@ -135,14 +135,14 @@ namespace HelpBuilder
             FileStream stdoc = null;
             if (File.Exists(htmlFile))
             {
-                bool IsFileLocked = false;
+                bool IsFileOpen = false;
                 // Opening is retried every 100 ms with no limit, until the page can be opened.
-                while (!IsFileLocked)
+                while (!IsFileOpen)
                 {
                     try
                     {
                         stdoc = new FileStream(htmlFile, FileMode.Open, FileAccess.ReadWrite);
-                        IsFileLocked = true;
+                        IsFileOpen = true;
                     }
                     catch
                     {
