@@ -202,9 +202,7 @@ namespace Word2CHM.CHMDom {
             // it. The prefix test ignores case, so "C:\Help" and "c:\help\a.htm" give "a.htm".
             if (!HasContent(strWorkDirectory)) return strPath;
 
-            string baseDir = strWorkDirectory;
-
-            baseDir = baseDir.ToLower();
+            string baseDir = strWorkDirectory.ToLower();
 
             string lowerPath = strPath.ToLower();
 
@@ -323,8 +321,7 @@ namespace Word2CHM.CHMDom {
         public static CHMDocument Load(string fileName) {
             XmlSerializer ser = new XmlSerializer(typeof(CHMDocument));
             using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read)) {
-                CHMDocument doc = (CHMDocument)ser.Deserialize(stream);
-                return doc;
+                return (CHMDocument)ser.Deserialize(stream);
             }
         }
 
@@ -662,8 +659,8 @@ namespace Word2CHM.CHMDom {
                 // Eight is the length of "</title>".
                 myfooter = header.Substring(pos2 + 8);
 
-                // Seven is the length of "<title>". The length works out to pos2 - pos1 - 7.
-                strTitle = header.Substring(pos1 + 7, pos2 - pos1 - 6 - 1);
+                // Seven is the length of "<title>".
+                strTitle = header.Substring(pos1 + 7, pos2 - pos1 - 7);
             }
             else {
                 strTitle = Path.GetFileNameWithoutExtension(fileName);
